@@ -176,6 +176,9 @@ public class GetDataFromServer : MonoBehaviour
     /// </summary>
     public static int normalWaitFrame = 1000;
 
+    [Tooltip("服务器地址")]
+    public string serverAddress = "http://203.0.113.10:8080/v1/";
+
     private void Awake()
     {
         if (instance == null)
@@ -284,7 +287,7 @@ public class GetDataFromServer : MonoBehaviour
         int[] candy = new int[] { -1 };
         treeSpecies = candy;
         State dataState = State.wait;
-        string uri = "http://203.0.113.10:8080/v1/cards/";
+        string uri = serverAddress + "cards/";
         StartCoroutine(HttpPost(uri, bePostJson, (state) =>
         {
             dataState = state;
@@ -346,7 +349,7 @@ public class GetDataFromServer : MonoBehaviour
             }
 
             State dataState = State.wait;
-            string uri = "http://203.0.113.10:8080/v1/cards/";
+            string uri = serverAddress + "cards/";
             StartCoroutine(GetRequest(uri, (state) =>
             {
                 dataState = state;
@@ -399,7 +402,7 @@ public class GetDataFromServer : MonoBehaviour
         realClock = new Clock("n", "n");
         clockCoro = true;
         State dataState = State.wait;
-        string uri = "http://203.0.113.10:8080/v1/clock/";
+        string uri = serverAddress + "clock/";
 
         StartCoroutine(GetRequest(uri, (state) =>
         {
@@ -495,7 +498,7 @@ public class GetDataFromServer : MonoBehaviour
             todayMRFsay = "";
             int times = 0;
             string js = "";
-            StartCoroutine(GetMessage("http://203.0.113.10:8080/v1/messages/ads/", id, (messageJs) =>
+            StartCoroutine(GetMessage(serverAddress + "messages/ads/", id, (messageJs) =>
             {
                 js = messageJs;
             }));
@@ -543,7 +546,7 @@ public class GetDataFromServer : MonoBehaviour
         todayAnnounce = "";
         int times = 0;
         string js = "";
-        StartCoroutine(GetMessage("http://203.0.113.10:8080/v1/messages/announce/", id, (messageJs) =>
+        StartCoroutine(GetMessage(serverAddress + "messages/announce/", id, (messageJs) =>
         {
             js = messageJs;
         }));
@@ -644,7 +647,7 @@ public class GetDataFromServer : MonoBehaviour
         todayAnnounce = "";
         int times = 0;
         string js = "";
-        StartCoroutine(GetMessage("http://203.0.113.10:8080/v1/messages/plot/", id, (messageJs) =>
+        StartCoroutine(GetMessage(serverAddress + "messages/plot/", id, (messageJs) =>
         {
             js = messageJs;
         }));

@@ -62,7 +62,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
-        internal bool keep;
+        internal bool keep, waking;
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
@@ -85,7 +85,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (value == activeSelfValue || destroyed) return;
+            if (value == activeSelfValue || destroyed || value && waking) return;
             bool parentActive = transform.parent == null || transform.parent.gameObject.activeInHierarchy;
             if (value)
             {
@@ -103,6 +103,12 @@ namespace UnityEngine
         internal void Wake()
         {
             if (!activeInHierarchy) return;
+            waking = true;
+            try { WakeAll(); } finally { waking = false; }
+        }
+
+        void WakeAll()
+        {
             foreach (var c in components.ToArray())
             {
                 if (!activeInHierarchy) return;
