@@ -204,7 +204,8 @@ public class GetDataFromServer : MonoBehaviour
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 dataState(State.error);
-                EntreScene.realTime = false;
+                if (webRequest.isNetworkError)
+                    EntreScene.realTime = false;
                 Debug.Log(adress[index] + ": Error: " + webRequest.error);
             }
             else
@@ -589,10 +590,6 @@ public class GetDataFromServer : MonoBehaviour
             {
                 break;
             }
-            // Each try also clears realClock and sets clockCoro, which blocks GetClock until
-            // GetClock itself clears it.
-            realClock = new Clock("n", "n");
-            clockCoro = true;
             State dataState = State.wait;
             string addr = uri + id;
 

@@ -326,7 +326,16 @@ namespace UnityEngine
             Input.Clear();
         }
 
+        static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
+
         internal static MethodInfo FindMethod(Type type, string name, object arg)
+        {
+            if (!methods.TryGetValue((type, name, arg == null), out var found))
+                methods[(type, name, arg == null)] = found = Lookup(type, name, arg);
+            return found;
+        }
+
+        static MethodInfo Lookup(Type type, string name, object arg)
         {
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
