@@ -311,7 +311,7 @@ public class GetCard : MonoBehaviour
                 {
                     result = ints;
                     tree = result[0];
-                }, date, hourIndex));
+                }, date, wait_to_be_got.reserved_hours[hourIndex]));
 
                 int timeout2 = 0;
                 // Waits at most normalWaitFrame + 2 frames for the callback before treating the
@@ -336,7 +336,7 @@ public class GetCard : MonoBehaviour
                 else if (tree == -88)
                 {
                     Debug.Log("【非法预约！】" + date.ToShortDateString() + " " + hourIndex);
-                    NoteHaveGotThisCard(date, hourIndex);
+                    NoteHaveGotThisCard(date, wait_to_be_got.reserved_hours[hourIndex]);
                     break;
                 }
                 else if (tree > validIndexMax)
@@ -471,11 +471,11 @@ public class GetCard : MonoBehaviour
     IEnumerator GetTreeIndexFromServer(Action<int[]> result, DateTime date, params int[] hours)
     {
         int timeout = 0;
+        GetDataFromServer.treeSpecies = blankTreeIndex;
         GetDataFromServer.instance.GetCard(date, hours);
 
         bool got = false;
-        // Assumes GetDataFromServer resets treeSpecies to this same array instance before the
-        // reply arrives. Otherwise the wait ends at once.
+        // treeSpecies stays this same array instance until the reply arrives.
         while (GetDataFromServer.treeSpecies == blankTreeIndex)
         {
             if (++timeout > GetDataFromServer.normalWaitFrame + 1)

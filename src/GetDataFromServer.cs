@@ -279,14 +279,13 @@ public class GetDataFromServer : MonoBehaviour
     bool getcardCoro;
     IEnumerator GetCards(string bePostJson, Action<int[]> index)
     {
-        if (getcardCoro) { yield break; }
+        while (getcardCoro) { yield return null; }
         string jsonString = "";
 
         getcardCoro = true;
         Debug.Log("开始获取卡牌");
-        // -1 marks the fetch as pending for readers of treeSpecies; -7 marks a failure.
+        // -1 is passed on after a timeout; -7 marks a failure.
         int[] candy = new int[] { -1 };
-        treeSpecies = candy;
         State dataState = State.wait;
         string uri = serverAddress + "cards/";
         StartCoroutine(HttpPost(uri, bePostJson, (state) =>

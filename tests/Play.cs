@@ -22,12 +22,27 @@ public sealed class Server : IDisposable
         probe.Stop();
         Url = $"http://127.0.0.1:{port}/v1/";
         process = Play.Start(Play.Built("stubs/Server", "Server.dll"), at, port + " " + highestId);
-        process.StandardOutput.ReadLine();
+        var ready = new System.Threading.ManualResetEventSlim();
+        process.OutputDataReceived += (_, e) => { lock (log) log.AppendLine(e.Data); ready.Set(); };
+        process.BeginOutputReadLine();
+        ready.Wait(10000);
+    }
+
+    readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
+
+    /// <summary>One line a request: what was asked and what it answered.</summary>
+    public string Log { get { lock (log) return log.ToString(); } }
+
+    /// <summary>The log once it holds the text, or after five seconds.</summary>
+    public string Await(string text)
+    {
+        for (int i = 0; i < 50 && !Log.Contains(text); i++) System.Threading.Thread.Sleep(100);
+        return Log;
     }
 
     public void Dispose()
     {
-        process.Kill();
+        process.Kill(true);
         process.WaitForExit();
     }
 }
@@ -52,7 +67,7 @@ public static class Play
     {
         var info = at == null
             ? new ProcessStartInfo("dotnet", $"\"{dll}\" {args}")
-            : new ProcessStartInfo("faketime", $"\"{at}\" dotnet \"{dll}\" {args}");
+            : new ProcessStartInfo("faketime", $"{(at.StartsWith("@") ? "-f " : "")}\"{at}\" dotnet \"{dll}\" {args}");
         info.RedirectStandardInput = info.RedirectStandardOutput = true;
         info.Environment["TZ"] = "UTC";
         if (save != null) info.Environment["SAVE_DIR"] = save;
@@ -84,4 +99,24 @@ public static class Play
         int next = rest.IndexOf("\n> ", StringComparison.Ordinal);
         return next < 0 ? rest : rest.Substring(0, next + 1);
     }
+}
+
+/// <summary>The host kept running, so that a test can act between commands (such as stopping the server).</summary>
+public sealed class Session : IDisposable
+{
+    readonly Process process;
+
+    public Session(string save, Server server, string at) =>
+        process = Play.Start(Play.Built("example", "Hill.dll"), at, "", save, server?.Url);
+
+    /// <summary>Runs the commands and gives back what they printed.</summary>
+    public string Do(params string[] commands)
+    {
+        foreach (var c in commands.Append("mark")) process.StandardInput.WriteLine(c);
+        var text = new System.Text.StringBuilder();
+        for (string line; (line = process.StandardOutput.ReadLine()) != null && line != "? mark";) text.AppendLine(line);
+        return text.ToString();
+    }
+
+    public void Dispose() => process.Kill(true);
 }

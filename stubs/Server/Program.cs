@@ -25,8 +25,12 @@ while (true)
     var bytes = Encoding.UTF8.GetBytes(answer);
     context.Response.StatusCode = status;
     context.Response.ContentType = "application/json; charset=utf-8";
-    context.Response.OutputStream.Write(bytes);
-    context.Response.Close();
+    try
+    {
+        context.Response.OutputStream.Write(bytes);
+        context.Response.Close();
+    }
+    catch (HttpListenerException) { } // the game stopped waiting
 }
 
 (int, string) Answer(string method, string path, string body)
