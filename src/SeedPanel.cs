@@ -144,15 +144,14 @@ public class SeedPanel : ReadCsv
     }
 
     /// <summary>
-    /// Listeners are raised before prolongDays changes, so LongerDaysText shows the previous value
-    /// until it is enabled again.
+    /// Listeners are raised after prolongDays changes, so LongerDaysText shows the new value.
     /// </summary>
     public void LongerHowManyDays(int days)
     {
-        if (ChangeLifeDays != null)
-            ChangeLifeDays.Invoke();
         longerLifeTime = true;
         prolongDays = days;
+        if (ChangeLifeDays != null)
+            ChangeLifeDays.Invoke();
     }
 
     public void LongerLifeByDays()
