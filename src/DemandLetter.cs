@@ -219,11 +219,11 @@ public class DemandLetter : ReadCsv
         int.TryParse(line[0], out year);
         int.TryParse(line[1], out month);
         int.TryParse(line[2], out day);
-        if (year == 0 || month == 0 || day == 0)
+        // Values that parse but are out of range, such as month 13, are rejected too.
+        if (year == 0 || month == 0 || day == 0 || month > 12 || day > System.DateTime.DaysInMonth(year, month))
         {
             return default;
         }
-        // Values that parse but are out of range, such as month 13, make this constructor throw.
         return new System.DateTime(year, month, day);
     }
 }

@@ -320,7 +320,11 @@ namespace UnityEngine
         /// <summary>Removes every object and pending call, for a fresh start in the same process.</summary>
         public static void Reset()
         {
-            foreach (var o in objects.ToArray()) o.destroyed = true;
+            foreach (var o in objects.ToArray())
+            {
+                o.destroyed = true;
+                foreach (var c in o.components) c.destroyed = true;
+            }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); timed.Clear(); requests.Clear();
             pendingScene = null; QuitRequested = false; Time.frameCount = 0;
             Input.Clear();
