@@ -268,7 +268,7 @@ namespace UnityEngine
         {
             var m = Engine.FindMethod(GetType(), method, arg);
             if (m == null) return false;
-            try { m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+            try { m.Invoke(this, Engine.Args(m, arg)); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             return true;
         }
@@ -280,7 +280,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var m = Engine.FindMethod(GetType(), methodName, value);
-            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            var routine = (IEnumerator)m.Invoke(this, Engine.Args(m, value));
             return Engine.Start(this, routine, methodName);
         }
         public void StopCoroutine(string methodName)
@@ -320,11 +320,7 @@ namespace UnityEngine
         /// <summary>Removes every object and pending call, for a fresh start in the same process.</summary>
         public static void Reset()
         {
-            foreach (var o in objects.ToArray())
-            {
-                o.destroyed = true;
-                foreach (var c in o.components) c.destroyed = true;
-            }
+            foreach (var o in objects.Where(o => o.transform.parent == null).ToArray()) DestroyNow(o);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); timed.Clear(); requests.Clear();
             pendingScene = null; QuitRequested = false; Time.frameCount = 0;
             Input.Clear();
@@ -337,6 +333,14 @@ namespace UnityEngine
             if (!methods.TryGetValue((type, name, arg == null), out var found))
                 methods[(type, name, arg == null)] = found = Lookup(type, name, arg);
             return found;
+        }
+
+        internal static object[] Args(MethodInfo m, object arg)
+        {
+            var ps = m.GetParameters();
+            if (ps.Length == 0) return null;
+            var t = ps[0].ParameterType;
+            return new[] { arg is IConvertible && t.IsPrimitive && !t.IsInstanceOfType(arg) ? Convert.ChangeType(arg, t) : arg };
         }
 
         static MethodInfo Lookup(Type type, string name, object arg)
