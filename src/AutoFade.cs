@@ -9,9 +9,15 @@ public abstract class AutoFade : MonoBehaviour
     const float fadeSeconds = 1f;
     private float target = 1f;
 
-    protected abstract float Alpha { get; set; }
+    protected abstract Color Tint { get; set; }
 
-    protected virtual void OnEnable()
+    private float Alpha
+    {
+        get { return Tint.a; }
+        set { Color c = Tint; c.a = value; Tint = c; }
+    }
+
+    void OnEnable()
     {
         target = 1f;
         Alpha = appearAtOnce ? 1f : 0f;

@@ -6,18 +6,9 @@ using UnityEngine.UI;
 /// </summary>
 public class ImageAutoFade : AutoFade
 {
-    private Image image;
-
-    protected override float Alpha
+    protected override Color Tint
     {
-        get { return Image().color.a; }
-        set { Color c = Image().color; c.a = value; Image().color = c; }
-    }
-
-    Image Image()
-    {
-        if (image == null)
-            image = GetComponent<Image>();
-        return image;
+        get { return GetComponent<Image>().color; }
+        set { GetComponent<Image>().color = value; }
     }
 }

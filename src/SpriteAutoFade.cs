@@ -5,18 +5,9 @@ using UnityEngine;
 /// </summary>
 public class SpriteAutoFade : AutoFade
 {
-    private SpriteRenderer sprite;
-
-    protected override float Alpha
+    protected override Color Tint
     {
-        get { return Sprite().color.a; }
-        set { Color c = Sprite().color; c.a = value; Sprite().color = c; }
-    }
-
-    SpriteRenderer Sprite()
-    {
-        if (sprite == null)
-            sprite = GetComponent<SpriteRenderer>();
-        return sprite;
+        get { return GetComponent<SpriteRenderer>().color; }
+        set { GetComponent<SpriteRenderer>().color = value; }
     }
 }

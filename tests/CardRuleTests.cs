@@ -60,6 +60,29 @@ public class CardRuleTests
     }
 
     [Fact]
+    public void ACardNotIssuedYetGivesNoCard()
+    {
+        var go = Fresh();
+        go.AddComponent<CardMaster>().showCardPanel = new GameObject("panel");
+        EntreScene.realTime = true;
+        EntreScene.boardTime = DateTime.Now;
+        using var server = new Server();
+        new GameObject("server").AddComponent<GetDataFromServer>().serverAddress = server.Url;
+        var getCard = go.AddComponent<GetCard>();
+        var record = typeof(GetCard).GetField("wait_to_be_got", BindingFlags.NonPublic | BindingFlags.Static);
+        record.SetValue(null, new CardRecord(DateTime.UtcNow.AddHours(8), 23, -2, -3));
+        Engine.Frame();
+        int cards = CardMaster.all_my_cards.Count;
+
+        getCard.StartCoroutine((System.Collections.IEnumerator)typeof(GetCard).GetMethod("GetHourCard", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(getCard, new object[] { DateTime.UtcNow.AddHours(8), 0 }));
+        Engine.Run(10);
+
+        Assert.Contains("\"Hour\":23}]} -> 200 {\"IDs\":[-99]}", server.Await("[-99]"));
+        Assert.Equal(cards, CardMaster.all_my_cards.Count);
+    }
+
+    [Fact]
     public void NoHourIsNotedTwiceAndAFullDayCountsAsCollected()
     {
         Engine.Reset();

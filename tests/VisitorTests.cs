@@ -158,6 +158,22 @@ public class VisitorRuleTests
     }
 
     [Fact]
+    public void WithoutTodaysSpeciesTheCardGiftIsHidden()
+    {
+        Hill();
+        GetDataFromServer.sixTreeSpecies = null;
+        visitor.stateNow = MRFsay.State.toChooseGift;
+        Input.SetMouse(Vector2.zero, true, true, false);
+        Engine.Frame();
+        Engine.Run(3);
+
+        Assert.Equal("今天没带卡片，\n只能送你一点光了。", Said());
+        Assert.True(Engine.Objects.Single(o => o.name == "GiftChoice").activeSelf);
+        Assert.False(Engine.Objects.Single(o => o.name == "GiftCard").activeSelf);
+        Assert.Equal(MRFsay.State.choosingGift, visitor.stateNow);
+    }
+
+    [Fact]
     public void AFailedLoadIsRetriedFifteenTimes()
     {
         Hill();
