@@ -62,9 +62,9 @@ public class CardTests
         using (var server = new Server(DayOne))
             Play.Host(save, server, DayOne, "wait 6", "click Hour11");
 
-        const string beforeEleven = "@2026-12-15 02:59:50 x10";
+        const string beforeEleven = "@2026-12-15 02:59:45 x10";
         using var nextDay = new Server(beforeEleven);
-        var output = Play.Host(save, nextDay, beforeEleven, "wait 20", "wait 600", "wait 600");
+        var output = Play.Host(save, nextDay, beforeEleven, "wait 20", "wait 600", "wait 600", "wait 600", "wait 600");
 
         Assert.DoesNotContain("领取旧卡片一张", Play.After(output, "wait 20"));
         Assert.Contains("{\"Time\":[{\"Day\":\"2026-12-15\",\"Hour\":11}]}", nextDay.Await("\"Hour\":11"));

@@ -7,7 +7,7 @@ using System.Net.Sockets;
 
 /// <summary>
 /// Runs the start as a player would: the host (and the server stand-in) as programs, with typed
-/// commands, at a clock set by faketime (UTC) that both share.
+/// commands, at a clock set with Debian's faketime (UTC) that both share.
 /// </summary>
 public sealed class Server : IDisposable
 {
@@ -61,13 +61,20 @@ public static class Play
 
     internal static string Built(string project, string dll) => Path.Combine(root, project, "bin", config, "net10.0", dll);
 
+    static readonly string FakeTimeLibrary = Directory.GetDirectories("/usr/lib")
+        .Select(d => Path.Combine(d, "faketime", "libfaketimeMT.so.1")).First(File.Exists);
+
     public static string NewSave() => Directory.CreateTempSubdirectory("hill").FullName;
 
     internal static Process Start(string dll, string at, string args = "", string save = null, string url = null)
     {
-        var info = at == null
-            ? new ProcessStartInfo("dotnet", $"\"{dll}\" {args}")
-            : new ProcessStartInfo("faketime", $"{(at.StartsWith("@") ? "-f " : "")}\"{at}\" dotnet \"{dll}\" {args}");
+        var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {args}");
+        if (at != null)
+        {
+            // libfaketime itself, as the faketime wrapper would load it (the wrapper's semaphore can clash)
+            info.Environment["LD_PRELOAD"] = FakeTimeLibrary;
+            info.Environment["FAKETIME"] = at.StartsWith("@") ? at : "@" + at;
+        }
         info.RedirectStandardInput = info.RedirectStandardOutput = true;
         info.Environment["TZ"] = "UTC";
         if (save != null) info.Environment["SAVE_DIR"] = save;

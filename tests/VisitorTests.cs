@@ -33,6 +33,7 @@ public class VisitorTests
         Assert.Contains("\"你好呀，我是路过小山的旅人。\\n这里真安静。\"", shows[1]);
         Assert.Contains("- AdChoice", shows[2]);
         Assert.Contains("[ads] the rewarded ad plays", output);
+        Assert.Contains("plays page", Play.After(output, "tap 100 100"));
         Assert.Contains("\"谢谢你看完广告！\\n选一件礼物吧。\"", shows[3]);
         Assert.Contains("- GiftCard", shows[3]);
         Assert.Contains("新获得卡片【数目】：1", output.Split("> click GiftCard").Last());
