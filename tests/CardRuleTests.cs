@@ -43,9 +43,7 @@ public class CardRuleTests
     [Fact]
     public void AServerThatStopsDuringCollectionGivesNoCard()
     {
-        var save = Play.NewSave();
-        using (var dayOne = new Server("2026-12-14 01:30:00"))
-            Play.Host(save, dayOne, "2026-12-14 01:30:00", "wait 6", "click Hour9");
+        var save = CardTests.ReservedOnDayOne(9);
 
         var server = new Server(DayTwo);
         using var game = new Session(save, server, DayTwo);

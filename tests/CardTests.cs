@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>J3 reserving hours, J4 collecting cards, J5 the card deck, J6 the card quiz.</summary>
 public class CardTests
 {
-    const string DayOne = "2026-12-14 01:30:00";   // 09:30 in UTC+8
+    internal const string DayOne = "2026-12-14 01:30:00";   // 09:30 in UTC+8
     const string DayTwo = "2026-12-15 02:30:00";   // 10:30 the next day
 
     [Fact]
@@ -29,15 +29,22 @@ public class CardTests
         Assert.DoesNotContain("hour: 13", Play.After(again, "click Hour13"));
     }
 
+    /// <summary>A new player's save with these hours reserved on day one.</summary>
+    internal static string ReservedOnDayOne(params int[] hours)
+    {
+        var save = Play.NewSave();
+        using var server = new Server(DayOne);
+        Play.Host(save, server, DayOne, hours.Select(h => "click Hour" + h).Prepend("wait 6").ToArray());
+        return save;
+    }
+
     static string Answered(Server server, string asked) =>
         server.Await(asked).Split('\n').First(l => l.Contains(asked)).Split(" -> 200 ")[1].Trim();
 
     [Fact]
     public void NextDayCollectsEachDueHourOnceWithTheServersTree()
     {
-        var save = Play.NewSave();
-        using (var server = new Server(DayOne))
-            Play.Host(save, server, DayOne, "wait 6", "click Hour9", "click Hour10", "click Hour11");
+        var save = ReservedOnDayOne(9, 10, 11);
 
         using var nextDay = new Server(DayTwo);
         var output = Play.Host(save, nextDay, DayTwo, "wait 30", "show");
@@ -58,9 +65,7 @@ public class CardTests
     [Fact]
     public void AnHourStillAheadIsCollectedInGameAtThatHour()
     {
-        var save = Play.NewSave();
-        using (var server = new Server(DayOne))
-            Play.Host(save, server, DayOne, "wait 6", "click Hour11");
+        var save = ReservedOnDayOne(11);
 
         const string beforeEleven = "@2026-12-15 02:59:45 x10";
         using var nextDay = new Server(beforeEleven);
@@ -75,9 +80,7 @@ public class CardTests
     [Fact]
     public void ATreeIdAboveTheRangeAsksForAnUpdate()
     {
-        var save = Play.NewSave();
-        using (var server = new Server(DayOne))
-            Play.Host(save, server, DayOne, "wait 6", "click Hour0", "click Hour1", "click Hour2");
+        var save = ReservedOnDayOne(0, 1, 2);
 
         using var nextDay = new Server(DayTwo, highestId: 1000);
         var output = Play.Host(save, nextDay, DayTwo, "wait 30", "show");

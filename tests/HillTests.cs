@@ -65,6 +65,8 @@ public class ViewTests
         Engine.Run(1);
     }
 
+    const string SwipeLeft = "drag 1000 1344 200 1344", SwipeRight = "drag 200 1344 1000 1344";
+
     static GameObject Find(string name) => Engine.Objects.First(o => o.name == name);
     static void Do(string command) => Host.Command(command.Split(' '));
     static Camera Cam => Camera.main;
@@ -144,13 +146,13 @@ public class ViewTests
         Do("click BookButton1");
         Assert.True(Find("Page1").activeSelf);
         Assert.False(Find("BookButtons").activeSelf);
-        Do("drag 1000 1344 200 1344");
+        Do(SwipeLeft);
         Assert.True(Find("Page2").activeSelf);
-        Do("drag 1000 1344 200 1344");
+        Do(SwipeLeft);
         Assert.True(Find("Page2").activeSelf);
-        Do("drag 200 1344 1000 1344");
-        Do("drag 200 1344 1000 1344");
-        Do("drag 200 1344 1000 1344");
+        Do(SwipeRight);
+        Do(SwipeRight);
+        Do(SwipeRight);
         Assert.True(Find("Page0").activeSelf);
         Assert.False(Find("Page1").activeSelf);
         Do("click FlowerTab");

@@ -67,7 +67,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -226,7 +225,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class Coroutine : YieldInstruction
@@ -287,12 +285,9 @@ namespace UnityEngine
         {
             foreach (var c in Engine.coroutines) if (c.owner == this && c.stateName == methodName) c.done = true;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true; }
 
         public void Invoke(string methodName, float time) =>
             Engine.timed.Add(new Engine.Timed { due = Time.time + time, owner = this, method = methodName });
-        public void CancelInvoke(string methodName) => Engine.timed.RemoveAll(t => t.owner == this && t.method == methodName);
     }
 
     /// <summary>The host's side of the engine: frames, scenes, input and settings.</summary>

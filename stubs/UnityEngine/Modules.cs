@@ -20,8 +20,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentValue; set => SetParent(value, true); }
         public Transform root => parentValue == null ? this : parentValue.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n && !c.destroyed);
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -128,7 +126,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 
         public static Camera main => Engine.Objects
@@ -158,7 +155,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -177,7 +173,7 @@ namespace UnityEngine
                 float d = c.z - Math.Abs(s.z) - ray.origin.z;
                 if (d + 2 * Math.Abs(s.z) < 0 || d >= best) continue;
                 best = d;
-                hit = new RaycastHit { collider = box, distance = Math.Max(0, d) };
+                hit = new RaycastHit { collider = box };
             }
             return hit.collider != null;
         }
@@ -192,7 +188,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        public Vector2 size { get; set; } = new Vector2(1, 1);
         public Vector2 offset { get; set; }
         Vector2 Min => Center - Half;
         Vector2 Max => Center + Half;
@@ -232,13 +228,12 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public float drag { get; set; }
-        public float mass { get; set; } = 1f;
-        public Vector2 velocity { get; set; }
+        Vector2 velocity;
         static readonly List<Rigidbody2D> moving = new List<Rigidbody2D>();
 
         public void AddForce(Vector2 force)
         {
-            velocity += force * (0.02f / mass);
+            velocity += force * 0.02f;
             if (!moving.Contains(this)) moving.Add(this);
         }
 
@@ -350,7 +345,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
     }
 }
@@ -399,23 +393,21 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+        string contentType;
         System.Threading.Tasks.Task<HttpResponseMessage> task;
         UnityWebRequestAsyncOperation op;
 
-        public string url { get; }
-        public string method { get; }
+        readonly string url, method;
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
+        public void SetRequestHeader(string name, string value) { if (name == "Content-Type") contentType = value; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -423,9 +415,8 @@ namespace UnityEngine.Networking
             if (uploadHandler != null)
             {
                 msg.Content = new ByteArrayContent(uploadHandler.data);
-                if (headers.TryGetValue("Content-Type", out var ct)) msg.Content.Headers.TryAddWithoutValidation("Content-Type", ct);
+                if (contentType != null) msg.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
             }
-            foreach (var h in headers.Where(h => h.Key != "Content-Type")) msg.Headers.TryAddWithoutValidation(h.Key, h.Value);
             task = client.SendAsync(msg);
             op = new UnityWebRequestAsyncOperation();
             Engine.requests.Add(this);
@@ -437,7 +428,7 @@ namespace UnityEngine.Networking
             try
             {
                 var response = task.GetAwaiter().GetResult();
-                responseCode = (long)response.StatusCode;
+                var responseCode = (int)response.StatusCode;
                 var body = Encoding.UTF8.GetString(response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
                 if (responseCode >= 400) { isHttpError = true; error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase; }
                 if (downloadHandler != null) downloadHandler.text = body;
