@@ -262,7 +262,7 @@ public static class Scenes
             var ib = Btn("Item_" + o, seedList);
             Txt("Count", ib.gameObject);
             if (o == Objects.Video) Add<VideoLongerDayButton>(ib.gameObject, v => { v.myObject = o; v.longerDays = days; v.videoAds = videoAds; });
-            else Add<LongerDayButton>(ib.gameObject, l => { l.myObject = o; l.longerDays = days; });
+            else Add<LongerDayButton>(ib.gameObject, l => { l.myObject = o; l.longerDays = days; l.minAmount = o == Objects.BirdSongs ? 50 : 1; });
             var num = Obj("Num_" + o, seedWindow, true, true);
             Txt("NumText", num);
             Add<ShowObjectNum>(num, n => n.myName = o);

@@ -43,7 +43,9 @@ public class PlantTests
     {
         using var server = new Server(Morning);
         var (save, species, _) = PlantTheFirstSeed(server);
-        var output = Play.Host(save, server, Morning, "wait 6", "click Song", "click OpenSeeds", "click Tree(Clone)", "show",
+        Engine.SetPersistentDataPath(save);
+        ES3.Save("all_my_objects", new Dictionary<Objects, int> { [Objects.BirdSongs] = 50 }, new ES3Settings(ES3.EncryptionType.AES, "SAVE_PASSWORD_PLACEHOLDER"));
+        var output = Play.Host(save, server, Morning, "wait 6", "click OpenSeeds", "click Tree(Clone)", "show",
             "click Item_BirdSongs", "click Tree(Clone)", "click Cancel", "click Tree(Clone)", "show",
             "click Item_BirdSongs", "show", "click Tree(Clone)", "click Confirm", "show", "wait 3", "show");
         var shows = Play.Shows(output);
@@ -55,6 +57,7 @@ public class PlantTests
         Assert.Contains("续缘天数：7", output);
         Assert.Contains("- LongerTip", shows[3]);
         Assert.DoesNotContain("- Item_BirdSongs", shows[3]);
+        Assert.DoesNotContain("- Num_BirdSongs", shows[3]);
         Assert.DoesNotContain("- LongerTip", shows[4]);
 
         var again = Play.Host(save, server, Morning, "wait 6", "click OpenSeeds", "click Tree(Clone)", "show");
@@ -90,6 +93,7 @@ public class PlantTests
         Assert.DoesNotContain("- Num_", shows[0]);
         Assert.Contains("- Num_BirdSongs (0.00, 0.00, 0.00)\n- NumText (0.00, 0.00, 0.00) \"1\"", shows[1]);
         Assert.DoesNotContain("- Num_StarLight", shows[1]);
+        Assert.DoesNotContain("- Item_BirdSongs", shows[1]);
         Assert.Single(output.Split("[sound]").Where(s => s.Contains("plays pop")));
     }
 }
