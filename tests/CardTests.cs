@@ -51,7 +51,9 @@ public class CardTests
         foreach (var hour in new[] { 9, 10 })
         {
             var answer = Answered(nextDay, "{\"Time\":[{\"Day\":\"2026-12-15\",\"Hour\":" + hour + "}]}");
-            Assert.Contains("从网络收到: " + answer + "\n本次连接服务器用时：1\n领取旧卡片一张：12/14/2026 " + hour, output);
+            // the music starts at a random time and may log between these lines
+            Assert.Contains("从网络收到: " + answer + "\n本次连接服务器用时：1\n领取旧卡片一张：12/14/2026 " + hour,
+                string.Join("\n", output.Split('\n').Where(l => !l.StartsWith("[sound]"))));
         }
         Assert.DoesNotContain("\"Hour\":11", nextDay.Log);
         Assert.Contains("【总数目】：4", output);
