@@ -21,6 +21,13 @@ public class PlantTests
         return (save, species.Substring(5), output);
     }
 
+    /// <summary>Puts this many of one item into the save, as the game keeps its items.</summary>
+    static void SaveItems(string save, Objects item, int count)
+    {
+        Engine.SetPersistentDataPath(save);
+        ES3.Save("all_my_objects", new Dictionary<Objects, int> { [item] = count }, new ES3Settings(ES3.EncryptionType.AES, "SAVE_PASSWORD_PLACEHOLDER"));
+    }
+
     [Fact]
     public void ASeedIsSownOnEarthNotOnARootAndTheTreeStandsAgain()
     {
@@ -43,8 +50,7 @@ public class PlantTests
     {
         using var server = new Server(Morning);
         var (save, species, _) = PlantTheFirstSeed(server);
-        Engine.SetPersistentDataPath(save);
-        ES3.Save("all_my_objects", new Dictionary<Objects, int> { [Objects.BirdSongs] = 50 }, new ES3Settings(ES3.EncryptionType.AES, "SAVE_PASSWORD_PLACEHOLDER"));
+        SaveItems(save, Objects.BirdSongs, 50);
         var output = Play.Host(save, server, Morning, "wait 6", "click OpenSeeds", "click Tree(Clone)", "show",
             "click Item_BirdSongs", "click Tree(Clone)", "click Cancel", "click Tree(Clone)", "show",
             "click Item_BirdSongs", "show", "click Tree(Clone)", "click Confirm", "show", "wait 3", "show");
@@ -69,8 +75,7 @@ public class PlantTests
     {
         using var server = new Server(Morning);
         var (save, _, _) = PlantTheFirstSeed(server);
-        Engine.SetPersistentDataPath(save);
-        ES3.Save("all_my_objects", new Dictionary<Objects, int> { [Objects.Video] = 1 }, new ES3Settings(ES3.EncryptionType.AES, "SAVE_PASSWORD_PLACEHOLDER"));
+        SaveItems(save, Objects.Video, 1);
 
         var output = Play.Host(save, server, Morning, "wait 6", "click OpenSeeds", "click Item_Video", "click Tree(Clone)",
             "click Confirm", "wait 1", "click Tree(Clone)", "show");
