@@ -44,7 +44,7 @@ public class CardMaster : MonoBehaviour
 
     private void Start()
     {
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         if (ES3.KeyExists("unlockedTree", settings))
         {
             unlockedTree = ES3.Load<List<Tree>>("unlockedTree", settings);
@@ -71,8 +71,8 @@ public class CardMaster : MonoBehaviour
 
     /// <summary>
     /// Adds to the existing counts and never clears them. A caller that recounts the whole list
-    /// must first clear sameCards and different_cards, as DeleteCard does, or every card gets
-    /// counted twice.
+    /// must first clear sameCards, different_cards and my_different_cards, as DeleteCard does, or
+    /// every card gets counted twice.
     /// </summary>
     private void CheckSameCard(List<Card> cards)
     {
@@ -136,7 +136,7 @@ public class CardMaster : MonoBehaviour
         if (HaveNewCards != null)
             HaveNewCards.Invoke();
 
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("all_my_cards", all_my_cards, settings);
         ES3.Save("unlockedTree", unlockedTree, settings);
 
@@ -155,13 +155,13 @@ public class CardMaster : MonoBehaviour
 
         all_my_cards.Remove(_card);
 
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("all_my_cards", all_my_cards, settings);
 
-        // The counts are rebuilt from scratch after a removal. my_different_cards is not cleared
-        // here, so it still holds the deleted card's kind.
+        // The counts and kinds are rebuilt from scratch after a removal.
         sameCards.Clear();
         different_cards.Clear();
+        my_different_cards.Clear();
         CheckSameCard(all_my_cards);
 
     }

@@ -82,11 +82,12 @@ public class CardRotate : MonoBehaviour
 
     private IEnumerator RotateTo(float angle)
     {
-        // The rotation waits two frames before it starts.
+        // The rotation waits two frames before it starts; a second call in those frames finds the
+        // card already turned that way and stops.
         yield return null;
         yield return null;
 
-        if (!this.gameObject.activeInHierarchy)
+        if (!this.gameObject.activeInHierarchy || (angle < 0) == (actual_angle < 0))
             yield break;
 
         if (angle >= 0)

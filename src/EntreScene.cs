@@ -138,10 +138,10 @@ public class EntreScene : MonoBehaviour
 
     private string GetNowHour()
     {
-        // UTC+8 is used so the local values match the server's day and hour strings.
-        // ToShortTimeString follows the device culture, so the hour text depends on that format.
+        // UTC+8 is used so the local values match the server's day and hour strings. The hour is
+        // written as two 24-hour digits, as the server writes it, whatever the device culture.
         System.DateTime now = System.DateTime.Now.ToUniversalTime().AddHours(8);
-        return now.ToShortTimeString().Split(':')[0];
+        return now.ToString("HH");
     }
 
     private string GetNowDay()

@@ -64,7 +64,7 @@ public class GetCard : MonoBehaviour
             return;
 
 
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         if (ES3.KeyExists("wait_to_be_got", settings))//本地存储的待领取记录
             wait_to_be_got = ES3.Load<CardRecord>("wait_to_be_got", settings);
         if (ES3.KeyExists("all_got_cards", settings))//本地存储的已领取记录
@@ -79,7 +79,7 @@ public class GetCard : MonoBehaviour
     IEnumerator StartGetCards()
     {
         yield return new WaitForSeconds(1f);
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
 
         //1、上次待领取记录不是今天，领取其中的卡
         if (wait_to_be_got.my_date.ToShortDateString() != DateTime.Now.ToUniversalTime().AddHours(8).ToShortDateString())//上次预约记录不是今天
@@ -245,14 +245,14 @@ public class GetCard : MonoBehaviour
                                     {
                                         EntreScene.instance.ManualCheckTime();//检查网络，开始按时领卡
                                         yield return new WaitForSeconds(10f);
+                                        // waitingCard is set before HourToCard, and stays set
+                                        // until HourToCard or GetHourCard clears it, which keeps
+                                        // one hour from starting two fetches.
+                                        waitingCard = true;
                                         // Array.IndexOf returns the first matching slot, so the
                                         // same hour reserved twice always resolves to the earlier
                                         // slot.
                                         HourToCard(Array.IndexOf(wait_to_be_got.reserved_hours, hour));
-                                        // waitingCard stays set until HourToCard or GetHourCard
-                                        // clears it, which keeps one hour from starting two
-                                        // fetches.
-                                        waitingCard = true;
                                         break;
                                     }
                                 }
@@ -279,7 +279,7 @@ public class GetCard : MonoBehaviour
         else
         {
             wait_to_be_got.reserved_hours[hourIndex] = -886;
-            ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+            ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
             ES3.Save("wait_to_be_got", wait_to_be_got, settings);
             waitingCard = false;
         }
@@ -363,7 +363,7 @@ public class GetCard : MonoBehaviour
             // The slot is marked collected even when no card was granted, for example after a
             // timeout, so that hour is not retried.
             wait_to_be_got.reserved_hours[hourIndex] = -886;//象征领过
-            ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+            ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
             ES3.Save("wait_to_be_got", wait_to_be_got, settings);
         }
         waitingCard = false;
@@ -447,7 +447,7 @@ public class GetCard : MonoBehaviour
                         // slots marked and saved, and copies are left untouched.
                         if (record == wait_to_be_got)
                         {
-                            ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+                            ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
                             wait_to_be_got.reserved_hours[i] = -886;//象征领过
                             ES3.Save("wait_to_be_got", wait_to_be_got, settings);
                         }
@@ -529,7 +529,7 @@ public class GetCard : MonoBehaviour
     /// </summary>
     private bool NoteHaveGotThisCard(DateTime date, int hour)
     {
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         foreach (var record in all_got_cards)
         {
             if (record.my_date.ToShortDateString() == date.ToShortDateString())

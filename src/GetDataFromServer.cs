@@ -237,9 +237,8 @@ public class GetDataFromServer : MonoBehaviour
         dataState(State.wait);
         yield return unityWeb.SendWebRequest();
 
-        // isDone is true after any completed send, so network errors also reach the body branch
-        // here and often end as an error through the empty-text check.
-        if (unityWeb.isDone)
+        // Network and HTTP errors take the failure branch; a reply body is read only on success.
+        if (!unityWeb.isNetworkError && !unityWeb.isHttpError)
         {
             string jsonString = unityWeb.downloadHandler.text;
             if (string.IsNullOrEmpty(jsonString) || jsonString[0] == '"')
@@ -260,6 +259,7 @@ public class GetDataFromServer : MonoBehaviour
             Debug.Log("Http 请求失败");
             Debug.Log(unityWeb.error);
         }
+        unityWeb.Dispose();
     }
 
     enum State { wait, done, error }

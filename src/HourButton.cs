@@ -44,7 +44,7 @@ public class HourButton : MonoBehaviour
 
         if (today_date == "")
         {
-            ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+            ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
             // Only the first button to start loads the saved data. The other buttons reuse these
             // static fields.
             today_date = DateTime.Now.ToUniversalTime().AddHours(8).ToShortDateString();
@@ -132,7 +132,7 @@ public class HourButton : MonoBehaviour
 
         if (image.color == yellow && blueCount < maxBlueCount)
         {
-            ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+            ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
             image.color = blue;
 
             // Clamping keeps the slot index in 0..2 even when blueCount has been set to 99.
@@ -170,7 +170,7 @@ public class HourButton : MonoBehaviour
 
             my_reserveHour_index = -99;
 
-            //此处不记录
+            //取消后也记录
             for (int i = 0; i < today_reserve.reserved_hours.Length; i++)
             {
                 // Removing one hour clears all the slots, and then each button that is still blue
@@ -181,6 +181,9 @@ public class HourButton : MonoBehaviour
             {
                 Call_RefreshReserveHour();
             }
+            ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
+            today_reserve.my_date = DateTime.Now.ToUniversalTime().AddHours(8);
+            ES3.Save("today_reserve", today_reserve, settings);
 
             for (int i = 0; i < today_reserve.reserved_hours.Length; i++)
             {

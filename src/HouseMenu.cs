@@ -21,8 +21,8 @@ public class HouseMenu : MonoBehaviour
         {
             return;
         }
-        // Only the first touch is used, so mouse clicks do nothing.
-        if (Input.touchCount > 0)
+        // Only the first touch is used, once as it begins, so mouse clicks do nothing.
+        if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began)
         {//如果有按下的touch点  
             //从点击处划一条射线
             ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);

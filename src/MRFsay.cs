@@ -54,9 +54,14 @@ public class MRFsay : ReadCsv
 		base.Awake();
 
 		typewriter.defaultText = "^_^";
-		// This check uses the default mrfLike of 9 because Start has not loaded the saved value
-		// yet. Range(-4, 24) gives -4..23, so the visit happens only when the roll is at most 9,
-		// and only between 05:00 and 21:59.
+		// The saved affection is read first, as the visit roll rests on it. Range(-4, 24) gives
+		// -4..23, so the visit happens only when the roll is at most mrfLike, and only between
+		// 05:00 and 21:59.
+		ES3Settings setting = new ES3Settings(ES3.EncryptionType.AES, "SAVE_PASSWORD_PLACEHOLDER");
+		if (ES3.KeyExists("mrfLike", setting))
+		{
+			mrfLike = ES3.Load<int>("mrfLike", setting);
+		}
 		if (EntreScene.WrongTime() || UnityEngine.Random.Range(-4, 24) > mrfLike || DateTime.Now.Hour < 5 || DateTime.Now.Hour > 21)
 		{
 			print("好感度:" + mrfLike);

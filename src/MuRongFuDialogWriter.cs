@@ -30,6 +30,7 @@ public class MuRongFuDialogWriter : TypewriterEffect
         {
             case MRFsay.State.watchAdsOrNot:
                 choiceAdPanel.SetActive(true);
+                clearWhenFinish = false;
                 break;
 
             case MRFsay.State.finishJob:

@@ -54,13 +54,13 @@ public class MusicMaster : MonoBehaviour
         // fadeInSeconds seconds.
         float speed = 1 / (float)fadeInSeconds;
 
-        int seconds = 0;
-        // The loop counts frames, fadeInSeconds * 60 of them. For example, 10 gives 600 frames.
-        while (seconds < fadeInSeconds*60)
+        float seconds = 0;
+        // The loop counts the frames' time up to fadeInSeconds, whatever the frame rate.
+        while (seconds < fadeInSeconds)
         {
             musicSource.volume += speed * Time.deltaTime;
             yield return null;
-            seconds++;
+            seconds += Time.deltaTime;
         }
 
         // This plays out the rest of the clip. For example, a 180 second clip with 10 second fades
@@ -71,11 +71,11 @@ public class MusicMaster : MonoBehaviour
         speed = 1 / (float)fadeOutSeconds;
 
         seconds = 0;
-        while (seconds < fadeOutSeconds*60)
+        while (seconds < fadeOutSeconds)
         {
             musicSource.volume -= speed * Time.deltaTime;
             yield return null;
-            seconds++;
+            seconds += Time.deltaTime;
         }
         musicSource.volume = 0;
         musicSource.Stop();

@@ -75,9 +75,9 @@ public class NewLettre : ReadCsvInFile
         {
             NewLetter();
         }
-        // The state stays newLettre until the typewriter finishes. This blocks new requests while
-        // the letter is being read.
-        lettreState = State.newLettre;
+        // The state leaves newLettre once the letter is shown, so the button cannot show or save it
+        // again; the typewriter's end marks it read.
+        lettreState = State.none;
     }
     private void SplitToPage(string text)
     {

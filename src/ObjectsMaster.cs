@@ -79,13 +79,13 @@ public class ObjectsMaster : MonoBehaviour
         int num;
         if (all_my_objects.TryGetValue(obj, out num))
         {
-            // A missing or non-positive count does nothing, with no save and no event.
-            if (num > 0)
+            // A missing or non-positive count, or fewer than 50 BirdSongs, does nothing, with no
+            // save and no event.
+            if (num > 0 && (obj != Objects.BirdSongs || num >= 50))
             {
                 if (obj == Objects.BirdSongs)
                 {
-                    // BirdSongs are spent 50 at a time, and any positive count passes the check,
-                    // so 30 songs become -20.
+                    // BirdSongs are spent 50 at a time.
                     all_my_objects[obj] -= 50;
                 }
                 else

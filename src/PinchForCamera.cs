@@ -41,6 +41,8 @@ public class PinchForCamera : MonoBehaviour
 
             // Spreading the fingers 100 pixels apart shrinks the size by 1, which zooms in.
             zoom(difference * 0.01f);
+            // The grab point is taken again after the zoom, so a finger left down drags from here.
+            touchStart = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         }
         else if (Input.GetMouseButton(0))
         {

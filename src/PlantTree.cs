@@ -117,7 +117,7 @@ public class PlantTree : MonoBehaviour
 
         //save this tree
         TreeMaster.all_my_trees.Add(me);
-        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         // The whole list is rewritten encrypted on every planting.
         ES3.Save("all_my_trees", TreeMaster.all_my_trees, E3s);
 
@@ -133,7 +133,7 @@ public class PlantTree : MonoBehaviour
 
     public void UseSeed()
     {
-        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         // A species with no entry is left alone, not added.
         if(SeedMaster.all_my_seeds.TryGetValue(species,out int num))
         {

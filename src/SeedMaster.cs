@@ -19,7 +19,7 @@ public class SeedMaster : MonoBehaviour
         else
             Debug.Log("SeedMaster多余！！！！！！");
 
-        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
 
         if (ES3.KeyExists("all_my_seeds", E3s))
         {
@@ -55,7 +55,7 @@ public class SeedMaster : MonoBehaviour
         if (AddSeed != null)
             AddSeed.Invoke();
 
-        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("all_my_seeds", all_my_seeds, E3s);
     }
 }

@@ -60,20 +60,22 @@ public class Slide : MonoBehaviour
                 // above 10 pixels.
                 if (Vector2.SqrMagnitude(speed) > 2 && Vector2.SqrMagnitude(distance) > 100)
                 {
-                    // Vertical and horizontal are tested separately, so one swipe always raises
-                    // both an up/down event and a left/right event.
-                    if (speed.y > 0)
+                    // Only the stronger direction counts, so one swipe raises either an up/down
+                    // event or a left/right event.
+                    if (Mathf.Abs(speed.y) > Mathf.Abs(speed.x))
                     {
-                        if (SlideUp != null)
-                            SlideUp.Invoke();
+                        if (speed.y > 0)
+                        {
+                            if (SlideUp != null)
+                                SlideUp.Invoke();
+                        }
+                        else
+                        {
+                            if (SlideDown != null)
+                                SlideDown.Invoke();
+                        }
                     }
-                    else
-                    {
-                        if (SlideDown != null)
-                            SlideDown.Invoke();
-                    }
-
-                    if (speed.x > 0)
+                    else if (speed.x > 0)
                     {
                         if (SlideToRight != null)
                             SlideToRight.Invoke();

@@ -19,7 +19,7 @@ public class TreeMaster : MonoBehaviour
 
     void Awake()
     {
-        ES3Settings E3s = new ES3Settings (ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings E3s = new ES3Settings (ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         if(ES3.KeyExists("all_my_trees",E3s))
         {
             // A missing key leaves the list empty, so no trees are spawned.

@@ -20,7 +20,7 @@ public class TreeSelf : MonoBehaviour
     public void LongerMyLife(int days)
     {
         info.AddLife(days);
-        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings E3s = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("all_my_trees", TreeMaster.all_my_trees, E3s);
     }
 

@@ -114,12 +114,11 @@ public class TypewriterEffect : MonoBehaviour
             if (words == "")
             {//防止报错卡死
                 Debug.Log("打字机无内容");
-                return;
             }
             timer += Time.deltaTime;
-            // Text with rich-text tags is shown all at once. Typing it out would show
-            // half-finished tags.
-            if (words.Contains("<") && words.Contains(">"))
+            // An empty page, or text with rich-text tags, is shown all at once. Typing tags out
+            // would show half-finished tags.
+            if (words == "" || words.Contains("<") && words.Contains(">"))
             {//控制符直接打出来
                 //快速结束
                 myText.text = words;

@@ -22,11 +22,11 @@ public class VideoLongerDayButton : LongerDayButton
 
     protected override void Amount()
     {
-        // The base call may switch the object on, and the ad check then overrides it, so either
-        // rule alone can hide the button.
+        // The base call may switch the object on; it stays on only with a loaded ad and enough
+        // items, so either rule alone can hide the button.
         base.Amount();
 
-        if (!VideoAds.loadedAds)
+        if (!VideoAds.loadedAds || num < minAmount)
         {
             this.gameObject.SetActive(false);
         }

@@ -15,7 +15,7 @@ public class CardRuleTests
     {
         Engine.Reset();
         Engine.SetPersistentDataPath(Play.NewSave());
-        CardMaster.all_my_cards.Clear(); CardMaster.newCards.Clear(); CardMaster.sameCards.Clear(); CardMaster.different_cards.Clear();
+        CardMaster.all_my_cards.Clear(); CardMaster.newCards.Clear(); CardMaster.sameCards.Clear(); CardMaster.different_cards.Clear(); CardMaster.my_different_cards.Clear();
         SeedMaster.all_my_seeds.Clear();
         var go = new GameObject("masters");
         go.AddComponent<AddCard>();
@@ -27,7 +27,7 @@ public class CardRuleTests
     {
         var save = Play.NewSave();
         Engine.SetPersistentDataPath(save);
-        var settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        var settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("today_reserve", new CardRecord(new DateTime(2026, 12, 13, 9, 0, 0), 30, 9, -3), settings);
 
         using var server = new Server(DayTwo);
@@ -81,6 +81,35 @@ public class CardRuleTests
     }
 
     [Fact]
+    public void AServerErrorWithABodyIsAFailureAndNotCardIds()
+    {
+        Engine.Reset();
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        listener.BeginGetContext(result =>
+        {
+            var response = listener.EndGetContext(result).Response;
+            response.StatusCode = 500;
+            response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes("{\"message\":\"busy\"}"));
+            response.Close();
+        }, null);
+        var server = new GameObject("server").AddComponent<GetDataFromServer>();
+        server.serverAddress = $"http://127.0.0.1:{port}/v1/";
+        EntreScene.realTime = true;
+
+        server.GetCard(new DateTime(2026, 12, 14), 9);
+        Engine.Run(1);
+
+        Assert.Equal(new[] { -7 }, GetDataFromServer.treeSpecies);
+        Assert.False(EntreScene.realTime);
+    }
+
+    [Fact]
     public void NoHourIsNotedTwiceAndAFullDayCountsAsCollected()
     {
         Engine.Reset();
@@ -113,6 +142,7 @@ public class CardRuleTests
         Assert.Equal(2, CardMaster.all_my_cards.Count);
         Assert.Equal(1, CardMaster.sameCards["Cards/Willow01"]);
         Assert.Equal(1, CardMaster.sameCards["Cards/Maple01"]);
+        Assert.Equal(2, CardMaster.my_different_cards.Count);
 
         master.AddNewCards(0, 99);
         Assert.Equal(2, CardMaster.newCards.Count);

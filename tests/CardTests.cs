@@ -22,11 +22,15 @@ public class CardTests
         Assert.DoesNotContain("hour: 12", Play.After(output, "click Hour12"));
         Assert.Contains("index: 1 hour: 12", output.Split("> click Hour10").Last());
 
-        var again = Play.Host(save, server, DayOne, "wait 6", "click Hour13");
+        var again = Play.Host(save, server, DayOne, "wait 6", "click Hour13", "click Hour12");
         Assert.Contains("hour: 9", again);
         Assert.Contains("hour: 11", again);
         Assert.Contains("hour: 12", again);
         Assert.DoesNotContain("hour: 13", Play.After(again, "click Hour13"));
+
+        var cancelled = Play.Host(save, server, DayOne, "wait 6");
+        Assert.Contains("hour: 11", cancelled);
+        Assert.DoesNotContain("hour: 12", cancelled);
     }
 
     /// <summary>A new player's save with these hours reserved on day one.</summary>

@@ -90,6 +90,10 @@ public class ViewTests
         Assert.Equal(-8 + 8 * 1242f / 2688, Cam.transform.position.x, 3);
         Do("tilt 0 0");
 
+        Hill();
+        Do("drag 1242 2050 235 2050");   // a pan that ends over the house, at the edge of the view
+        Do("wait 2");
+        Assert.False(Find("HouseMenuPanel").activeSelf);
         Find("SeedWindow").SetActive(true);
         Hill();
         Find("SeedWindow").SetActive(true);
@@ -121,7 +125,7 @@ public class ViewTests
     {
         var save = Play.NewSave();
         Engine.SetPersistentDataPath(save);
-        ES3.Save("all_my_trees", new List<TreeInfo> { new TreeInfo(Tree.Pine, DateTime.Now, new Vector3(0, -4, 0), 0) }, new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER"));
+        ES3.Save("all_my_trees", new List<TreeInfo> { new TreeInfo(Tree.Pine, DateTime.Now, new Vector3(0, -4, 0), 0) }, new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER"));
         MoveBg.treesHaveBeenPlanted = false;
         Hill(save: save);
         Do("wait 1");
@@ -146,7 +150,12 @@ public class ViewTests
         Do("click BookButton1");
         Assert.True(Find("Page1").activeSelf);
         Assert.False(Find("BookButtons").activeSelf);
+        int upOrDown = 0;
+        Slide.Dele vertical = () => upOrDown++;
+        Slide.SlideUp += vertical; Slide.SlideDown += vertical;
         Do(SwipeLeft);
+        Slide.SlideUp -= vertical; Slide.SlideDown -= vertical;
+        Assert.Equal(0, upOrDown);
         Assert.True(Find("Page2").activeSelf);
         Do(SwipeLeft);
         Assert.True(Find("Page2").activeSelf);

@@ -22,7 +22,7 @@ public class LetterTests
         Assert.Contains("信件收取", none);
         Assert.DoesNotContain("请求章节", none);
 
-        var output = Play.Host(save, server, Morning, "wait 17", "show", "click LetterButton", "tap 100 100", "wait 5", "show",
+        var output = Play.Host(save, server, Morning, "wait 17", "show", "click LetterButton", "click LetterButton", "tap 100 100", "wait 5", "show",
             "tap 100 100", "wait 5", "show", "tap 100 100", "wait 2", "show", "wait 16");
         var shows = Play.Shows(output);
 
@@ -34,6 +34,7 @@ public class LetterTests
         Assert.Contains("letter1章节已存在", Play.After(output, "wait 16"));
         Assert.Contains("letter1,12/14/2026,你好，小山的新主人：|欢迎你来到这里。$这封信是山里的第一封信，|请好好收着。",
             File.ReadAllText(Path.Combine(save, "test1.csv")));
+        Assert.Single(File.ReadAllLines(Path.Combine(save, "test1.csv")), l => l.StartsWith("letter1,"));
     }
 }
 
@@ -77,5 +78,19 @@ public class LetterRuleTests
         Assert.Equal("m", Asked(1, false));
         Assert.Equal("s1", Asked(2, false));
         Assert.Contains(Asked(1, true), new[] { "c1", "c2" });
+    }
+
+    [Fact]
+    public void ALetterWithAnEmptyPageIsReadToItsEnd()
+    {
+        Engine.Reset();
+        Engine.SetPersistentDataPath(Play.NewSave());
+        Scenes.BuildHill();
+        Engine.Run(1);
+        NewLettre.instance.SaveOneLettre("short", "你好$");
+        foreach (var command in new[] { "click LetterButton", "tap 100 100", "wait 1", "tap 100 100", "wait 1", "tap 100 100", "wait 1" })
+            Host.Command(command.Split(' '));
+
+        Assert.Equal(NewLettre.State.haveRead, NewLettre.lettreState);
     }
 }

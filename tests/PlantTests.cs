@@ -133,7 +133,7 @@ public class PlantRuleTests
         Assert.Equal(0, ObjectsMaster.all_my_objects[Objects.SunLight]);
         ObjectsMaster.all_my_objects[Objects.BirdSongs] = 30;
         items.RemoveObject(Objects.BirdSongs);
-        Assert.Equal(-20, ObjectsMaster.all_my_objects[Objects.BirdSongs]);
+        Assert.Equal(30, ObjectsMaster.all_my_objects[Objects.BirdSongs]);
     }
 
     [Fact]
@@ -163,7 +163,7 @@ public class PlantRuleTests
         var save = Play.NewSave();
         Engine.SetPersistentDataPath(save);
         var trees = new List<TreeInfo> { new TreeInfo(Tree.Pine, DateTime.Now.AddDays(-6), new Vector3(1, -4, 0), 0), new TreeInfo(Tree.Pine, DateTime.Now, new Vector3(-1, -4, 0), 0) };
-        ES3.Save("all_my_trees", trees, new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER"));
+        ES3.Save("all_my_trees", trees, new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER"));
         TreeMaster.sameTrees.Clear();
         Hill(save);
 

@@ -66,7 +66,7 @@ public static class Play
 
     public static string NewSave() => Directory.CreateTempSubdirectory("hill").FullName;
 
-    internal static Process Start(string dll, string at, string args = "", string save = null, string url = null)
+    internal static Process Start(string dll, string at, string args = "", string save = null, string url = null, string lang = null)
     {
         var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {args}");
         if (at != null)
@@ -79,6 +79,7 @@ public static class Play
         info.Environment["TZ"] = "UTC";
         if (save != null) info.Environment["SAVE_DIR"] = save;
         info.Environment["SERVER_URL"] = url ?? "http://127.0.0.1:9/v1/";
+        if (lang != null) info.Environment["LANG"] = lang;
         return Process.Start(info);
     }
 
@@ -113,8 +114,8 @@ public sealed class Session : IDisposable
 {
     readonly Process process;
 
-    public Session(string save, Server server, string at) =>
-        process = Play.Start(Play.Built("example", "Hill.dll"), at, "", save, server?.Url);
+    public Session(string save, Server server, string at, string lang = null) =>
+        process = Play.Start(Play.Built("example", "Hill.dll"), at, "", save, server?.Url, lang);
 
     /// <summary>Runs the commands and gives back what they printed.</summary>
     public string Do(params string[] commands)

@@ -22,6 +22,10 @@ public class StartUpTests
         Assert.DoesNotContain("- black", shown);
         Assert.DoesNotContain("- noInternet", shown);
         Assert.Contains("hour: 9", Play.After(output, "click Hour9"));
+
+        // a device set to a 12-hour culture, that writes "9:30 AM"
+        using var twelveHour = new Session(Play.NewSave(), server, Morning, "en_US.UTF-8");
+        Assert.Contains("检查时间结果为：True", twelveHour.Do("wait 6"));
     }
 
     [Fact]

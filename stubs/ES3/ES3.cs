@@ -23,7 +23,7 @@ public class ES3Settings
 
 public static class ES3
 {
-    public enum EncryptionType { AES, Aes = AES }
+    public enum EncryptionType { AES }
 
     const string FileName = "SaveFile.es3";
 
