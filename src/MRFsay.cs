@@ -58,7 +58,7 @@ public class MRFsay : ReadCsv
 		// -4..23, so the visit happens only when the roll is at most mrfLike, and only between
 		// 05:00 and 21:59.
 		ES3Settings setting = new ES3Settings(ES3.EncryptionType.AES, "SAVE_PASSWORD_PLACEHOLDER");
-		if (ES3.KeyExists("mrfLike", setting))
+		if (ES3.KeyExists("mrfLike", setting))//好感度
 		{
 			mrfLike = ES3.Load<int>("mrfLike", setting);
 		}
@@ -78,10 +78,6 @@ public class MRFsay : ReadCsv
 		{
 			likeAds = ES3.Load<int>("likeAds", setting);
 		}
-        if (ES3.KeyExists("mrfLike", setting))//好感度
-        {
-			mrfLike = ES3.Load<int>("mrfLike", setting);
-        }
 		if (ES3.KeyExists("mrfComeDate", setting))////mrfComeDate是什么时候访问的
 		{
 			mrfComeDate = ES3.Load<string>("mrfComeDate", setting);

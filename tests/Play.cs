@@ -16,10 +16,7 @@ public sealed class Server : IDisposable
 
     public Server(string at = null, int highestId = 10)
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = Play.FreePort();
         Url = $"http://127.0.0.1:{port}/v1/";
         process = Play.Start(Play.Built("stubs/Server", "Server.dll"), at, port + " " + highestId);
         var ready = new System.Threading.ManualResetEventSlim();
@@ -63,6 +60,16 @@ public static class Play
 
     static readonly string FakeTimeLibrary = Directory.GetDirectories("/usr/lib")
         .Select(d => Path.Combine(d, "faketime", "libfaketimeMT.so.1")).First(File.Exists);
+
+    /// <summary>A port that nothing on this machine listens on now.</summary>
+    internal static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
 
     public static string NewSave() => Directory.CreateTempSubdirectory("hill").FullName;
 
