@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J3 reserving hours, J4 collecting cards, J5 the card deck, J6 the card quiz.</summary>
+/// <summary>Reserving hours, collecting cards, the card deck, the card quiz.</summary>
 public class CardTests
 {
     internal const string DayOne = "2026-12-14 01:30:00";   // 09:30 in UTC+8

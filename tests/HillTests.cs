@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J12 day and night, J13 sound: the offline hill at a clock set for the run.</summary>
+/// <summary>Day and night, and sound: the offline hill at a clock set for the run.</summary>
 public class DayAndNightTests
 {
     static string Offline(string save, string at, params string[] commands) =>
@@ -51,7 +51,7 @@ public class DayAndNightTests
     }
 }
 
-/// <summary>J14 to J16 and the rules under them, on the hill scene built in this process and driven by the host's commands.</summary>
+/// <summary>Camera and view, the plant book and notes, quitting and small parts, and the rules under them, on the hill scene built in this process and driven by the host's commands.</summary>
 public class ViewTests
 {
     static void Hill(int width = 1242, int height = 2688, string save = null)

@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 letters.</summary>
+/// <summary>Letters.</summary>
 public class LetterTests
 {
     const string Morning = "2026-12-14 01:30:00";

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J7 planting, J8 tree info and longer life, J9 items.</summary>
+/// <summary>Planting, tree info and longer life, items.</summary>
 public class PlantTests
 {
     const string Morning = "2026-12-14 01:30:00";

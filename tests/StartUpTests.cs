@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 the start-up clock check and J2 announcements.</summary>
+/// <summary>The start-up clock check and announcements.</summary>
 public class StartUpTests
 {
     const string Morning = "2026-12-14 01:30:00"; // 09:30 in UTC+8

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J10 the visitor and its rewarded ads.</summary>
+/// <summary>The visitor and its rewarded ads.</summary>
 public class VisitorTests
 {
     const string Afternoon = "2026-12-14 06:30:00"; // device 06:30 UTC, 14:30 in UTC+8
