@@ -231,9 +231,9 @@ public class GetDataFromServer : MonoBehaviour
     {
         byte[] byteArray = Encoding.UTF8.GetBytes(bePostJson);
         UnityWebRequest unityWeb = new UnityWebRequest(uri, "POST");
-        unityWeb.uploadHandler = (UploadHandler)new UploadHandlerRaw(byteArray);
+        unityWeb.uploadHandler = new UploadHandlerRaw(byteArray);
         unityWeb.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
-        unityWeb.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        unityWeb.downloadHandler = new DownloadHandlerBuffer();
         dataState(State.wait);
         yield return unityWeb.SendWebRequest();
 
@@ -314,8 +314,7 @@ public class GetDataFromServer : MonoBehaviour
         }
         else if (dataState == State.error)
         {
-            int[] error = new int[] { -7 };
-            candy = error;
+            candy = new int[] { -7 };
         }
         index(candy);
 

@@ -35,7 +35,7 @@ public class ScreenFit : PinchForCamera
     void Awake()
     {
         // Height over width, so a portrait phone gives a value above 1.
-        screenRate = (float)Screen.height / (float)Screen.width;
+        screenRate = (float)Screen.height / Screen.width;
 
         FitCamera();
 

@@ -47,6 +47,6 @@ public class TreeInfo
     public void AddLife(int days)
     {
         // Days are added with no upper limit.
-        LeftDay += (double)days;
+        LeftDay += days;
     }
 }
