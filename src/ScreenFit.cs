@@ -83,7 +83,7 @@ public class ScreenFit : PinchForCamera
         {
             float newWidth = Screen.height * 0.5625f / Screen.width;//9:16
             float left = (1 - newWidth) / 2f;
-            Camera.main.rect = new Rect(left, 0, Screen.height * 0.5625f / Screen.width, 1);
+            Camera.main.rect = new Rect(left, 0, newWidth, 1);
         }
     }
 

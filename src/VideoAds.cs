@@ -54,8 +54,7 @@ public class VideoAds : AdsBasic
     {
         base.HandleUserEarnedReward(sender, args);
 
-        // Passes the literal 5, not longerDays.
-        SeedPanel.instance.VideoLongerLife(5);
+        SeedPanel.instance.VideoLongerLife(longerDays);
     }
 
     public override void HandleRewardedAdLoaded(object sender, System.EventArgs args)
