@@ -74,13 +74,13 @@ public class CardTime
 
     public CardTime(DateTime date, params int[] hours)
     {
-        var stu = new List<Body>();
+        var bodies = new List<Body>();
         foreach (var item in hours)
         {
             Body body = new Body(date, item);
-            stu.Add(body);
+            bodies.Add(body);
         }
-        Time = stu.ToArray();
+        Time = bodies.ToArray();
     }
 
     public class Body
@@ -97,25 +97,25 @@ public class CardTime
 
         string DateToTomorrowString(DateTime date)
         {
-            var temp = date.AddDays(1);
-            var year = temp.Year.ToString();
+            var tomorrow = date.AddDays(1);
+            var year = tomorrow.Year.ToString();
             string month;
-            if (temp.Month < 10)
+            if (tomorrow.Month < 10)
             {
-                month = "0" + temp.Month.ToString();
+                month = "0" + tomorrow.Month.ToString();
             }
             else
             {
-                month = temp.Month.ToString();
+                month = tomorrow.Month.ToString();
             }
             string day;
-            if (temp.Day < 10)
+            if (tomorrow.Day < 10)
             {
-                day = "0" + temp.Day.ToString();
+                day = "0" + tomorrow.Day.ToString();
             }
             else
             {
-                day = temp.Day.ToString();
+                day = tomorrow.Day.ToString();
             }
 
             return year + "-" + month + "-" + day;
@@ -199,19 +199,19 @@ public class GetDataFromServer : MonoBehaviour
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            var adress = uri.Split('/');
-            var index = adress.Length - 1;
+            var address = uri.Split('/');
+            var index = address.Length - 1;
             if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 dataState(State.error);
                 if (webRequest.isNetworkError)
                     EntreScene.realTime = false;
-                Debug.Log(adress[index] + ": Error: " + webRequest.error);
+                Debug.Log(address[index] + ": Error: " + webRequest.error);
             }
             else
             {
                 string jsonString = webRequest.downloadHandler.text;
-                Debug.Log(adress[index] + ":\n从网络收到: " + jsonString);
+                Debug.Log(address[index] + ":\n从网络收到: " + jsonString);
                 // An empty body or a JSON string literal counts as an error, so only objects or
                 // arrays reach the callback.
                 if (string.IsNullOrEmpty(jsonString) || jsonString[0] == '"')
@@ -277,7 +277,7 @@ public class GetDataFromServer : MonoBehaviour
 
     public static int[] treeSpecies = new int[] { -1 };
     bool getcardCoro;
-    IEnumerator GetCards(string bePostJson, Action<int[]> index)
+    IEnumerator GetCards(string bePostJson, Action<int[]> result)
     {
         while (getcardCoro) { yield return null; }
         string jsonString = "";
@@ -285,7 +285,7 @@ public class GetDataFromServer : MonoBehaviour
         getcardCoro = true;
         Debug.Log("开始获取卡牌");
         // -1 is passed on after a timeout; -7 marks a failure.
-        int[] candy = new int[] { -1 };
+        int[] ids = new int[] { -1 };
         State dataState = State.wait;
         string uri = serverAddress + "cards/";
         StartCoroutine(HttpPost(uri, bePostJson, (state) =>
@@ -297,7 +297,7 @@ public class GetDataFromServer : MonoBehaviour
         }));
         yield return null;
         int waitTimes = 0;
-        // After normalWaitFrame frames the state stays wait, so candy is passed on as -1.
+        // After normalWaitFrame frames the state stays wait, so the ids passed on stay -1.
         while (dataState == State.wait)
         {
             waitTimes++;
@@ -310,13 +310,13 @@ public class GetDataFromServer : MonoBehaviour
         Debug.Log("本次连接服务器用时：" + waitTimes);
         if (dataState == State.done)
         {
-            candy = TreeIndex.CreateFromJSON(jsonString).IDs;
+            ids = TreeIndex.CreateFromJSON(jsonString).IDs;
         }
         else if (dataState == State.error)
         {
-            candy = new int[] { -7 };
+            ids = new int[] { -7 };
         }
-        index(candy);
+        result(ids);
 
         //今日卡牌已获得则限制
         yield return new WaitForSeconds(1f);
@@ -467,13 +467,13 @@ public class GetDataFromServer : MonoBehaviour
 
         Dialog dia = Dialog.today;
         string id = ":";
-        int zong = 0;
+        int tries = 0;
         // Tries today's entry, then random ones from 1 to mrf_ads_index_max, then the default, up
         // to 5 attempts.
         while (todayMRFsay == "")
         {
-            zong++;
-            if (zong > 5)
+            tries++;
+            if (tries > 5)
             {
                 break;
             }

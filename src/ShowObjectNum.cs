@@ -36,11 +36,11 @@ public class ShowObjectNum : MonoBehaviour
 
     void Check()
     {
-        int sb;
+        int count;
 
-        if (ObjectsMaster.all_my_objects.TryGetValue(myName, out sb))
+        if (ObjectsMaster.all_my_objects.TryGetValue(myName, out count))
         {
-            num = sb;
+            num = count;
         }
         else
         {
