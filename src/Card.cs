@@ -13,7 +13,7 @@ public class Card
 
     string[] qa;        //问答
 
-    public Card(Season season, Tree tree, int image_index, params string[] queation_answers)
+    public Card(Season season, Tree tree, int image_index, params string[] question_answers)
     {
         card_index = image_index;
         my_season = season;
@@ -26,7 +26,7 @@ public class Card
         else
             my_image_path = "Cards/" + tree.ToString() + "0" + image_index.ToString();
 
-        qa = queation_answers;
+        qa = question_answers;
     }
 
     public Sprite GetMySprite()

@@ -166,7 +166,7 @@ public class DemandLetter : ReadCsv
                 if (askedId != "")
                 {
                     Debug.Log("请求章节：" + askedId);
-                    StartCoroutine(DemandLetterFormServer(askedId));//思考片怀疑泛型
+                    StartCoroutine(DemandLetterFromServer(askedId));//思考片怀疑泛型
                     yield break;//遭遇break,跳出大循环
                 }
             }
@@ -178,7 +178,7 @@ public class DemandLetter : ReadCsv
     /// newLetter is treated as empty until the server replies. After twice normalWaitFrame frames
     /// the request is dropped, and it can be asked for again on a later check.
     /// </summary>
-    private IEnumerator DemandLetterFormServer(string postId)
+    private IEnumerator DemandLetterFromServer(string postId)
     {
         GetDataFromServer.instance.GetNewLetter(postId);
         yield return null;

@@ -30,12 +30,12 @@ public class MRFsay : ReadCsv
 
 	int mrfLike = 9;
 	int likeAds = 0;
-	bool firstViedo = false;
+	bool firstVideo = false;
 
 
 	string mrfComeDate = "";
 	public State stateNow;
-	bool todayFisrtCome = false;
+	bool todayFirstCome = false;
 	bool historyFirstCome = false;
 	bool beforePlayerReply = true;
 	bool save = false;
@@ -84,7 +84,7 @@ public class MRFsay : ReadCsv
 		}
 		if (ES3.KeyExists("firstViedo", setting))
 		{
-			firstViedo = ES3.Load<bool>("firstViedo", setting);
+			firstVideo = ES3.Load<bool>("firstViedo", setting);
 		}
 		// Delayed so that the load above and Awake's deactivation have already happened. The date
 		// record is only saved on the first click.
@@ -167,7 +167,7 @@ public class MRFsay : ReadCsv
 					GiveVideo();
 				}
 
-				todayFisrtCome = true;
+				todayFirstCome = true;
 				stateNow = State.watchAdsOrNot;
 				break;
 			case State.secondeCome:
@@ -178,7 +178,7 @@ public class MRFsay : ReadCsv
 				stateNow = State.watchAdsOrNot;
 				break;
 			case State.finishJob:
-				if (todayFisrtCome)
+				if (todayFirstCome)
 					if (GetDataFromServer.todayMRFsay != "")
 						Say(GetDataFromServer.todayMRFsay);
 					else
@@ -343,11 +343,11 @@ public class MRFsay : ReadCsv
         }
         else
         {
-			if (!firstViedo)
+			if (!firstVideo)
 			{
-				firstViedo = true;
+				firstVideo = true;
 				ES3Settings setting = new ES3Settings(ES3.EncryptionType.AES, "SAVE_PASSWORD_PLACEHOLDER");
-				ES3.Save("firstViedo", firstViedo, setting);
+				ES3.Save("firstViedo", firstVideo, setting);
 				Say(GetDialog("mrf-video"));
 			}
 

@@ -26,10 +26,10 @@ public class NewLettre : ReadCsvInFile
         {
             instance = this;
         }
-        // CreatCsv must run before base.Awake so the file exists when the base class reads
+        // CreateCsv must run before base.Awake so the file exists when the base class reads
         // fullPath.
         fullPath = Application.persistentDataPath + EntreScene.letterPath;
-        CreatCsv();
+        CreateCsv();
         base.Awake();
     }
 
@@ -160,7 +160,7 @@ public class NewLettre : ReadCsvInFile
     /// <summary>
     /// 创建CSV
     /// </summary>
-    private void CreatCsv()
+    private void CreateCsv()
     {
         string filePath = Application.persistentDataPath + EntreScene.letterPath;
 

@@ -8,7 +8,7 @@ public class ShowAnnounce : ReadCsv
     private Text text;
     public Button button;
     public static ShowAnnounce instance;
-    private string usedAnnouce = "";//之前使用的公告（每次打开都会新开一个ShowAnnounce），用来比较，ReadPage只有首次进入
+    private string usedAnnounce = "";//之前使用的公告（每次打开都会新开一个ShowAnnounce），用来比较，ReadPage只有首次进入
     protected override void Awake()
     {
         fileName = "dialog";
@@ -25,7 +25,7 @@ public class ShowAnnounce : ReadCsv
         ES3Settings set = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         if (ES3.KeyExists("usedAnnouce", set))
         {
-            usedAnnouce = ES3.Load<string>("usedAnnouce", set);
+            usedAnnounce = ES3.Load<string>("usedAnnouce", set);
         }
         // Check runs after one second. Start then hides the object, and Say turns it back on.
         Invoke("Check", 1);
@@ -35,7 +35,7 @@ public class ShowAnnounce : ReadCsv
     {
         // The very first run always shows the built-in "post-first" text, even when the clock is
         // wrong or offline.
-        if (usedAnnouce == "")
+        if (usedAnnounce == "")
         {
             Say(GetStringByIdAndName("post-first", "say"));
             return;
@@ -47,7 +47,7 @@ public class ShowAnnounce : ReadCsv
         }
         // A server announcement is shown only when it differs from the last one shown, and never
         // when the clock is unverified.
-        if (messageget != usedAnnouce)
+        if (messageget != usedAnnounce)
         {
             Say(messageget);
         }
@@ -66,9 +66,9 @@ public class ShowAnnounce : ReadCsv
     {
         gameObject.SetActive(true);
         // Anything shown becomes the remembered announcement, including the built-in texts.
-        usedAnnouce = origin;
+        usedAnnounce = origin;
         ES3Settings set = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
-        ES3.Save("usedAnnouce", usedAnnouce, set);
+        ES3.Save("usedAnnouce", usedAnnounce, set);
         string writeItDown = origin.Replace('|', '\n');
         string[] pages = writeItDown.Split('$');
         GetPages(pages);

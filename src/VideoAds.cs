@@ -9,7 +9,7 @@ public class VideoAds : AdsBasic
     public int longerDays = 5;
 
     public delegate void Dele();
-    public static event Dele LoadSuceed;
+    public static event Dele LoadSucceed;
 
     public static VideoAds instance;
 
@@ -62,9 +62,9 @@ public class VideoAds : AdsBasic
         base.HandleRewardedAdLoaded(sender, args);
         loadedAds = true;
 
-        if (LoadSuceed != null)
+        if (LoadSucceed != null)
         {
-            LoadSuceed();
+            LoadSucceed();
         }
     }
 }

@@ -11,13 +11,13 @@ public class VideoLongerDayButton : LongerDayButton
     protected override void Awake()
     {
         base.Awake();
-        VideoAds.LoadSuceed += Amount;
+        VideoAds.LoadSucceed += Amount;
     }
 
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        VideoAds.LoadSuceed -= Amount;
+        VideoAds.LoadSucceed -= Amount;
     }
 
     protected override void Amount()

@@ -113,7 +113,7 @@ public class VisitorRuleTests
         Engine.Run(3);
         Assert.Equal(1, ObjectsMaster.all_my_objects[Objects.Video]);
         Assert.Equal("你已经陪我看了好多广告，\n这卷录像带送给你！", Said());
-        Assert.True(Get<bool>("firstViedo"));
+        Assert.True(Get<bool>("firstVideo"));
 
         Set("likeAds", 20);
         visitor.adsLoaded = true;
