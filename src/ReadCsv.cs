@@ -89,7 +89,7 @@ public class ReadCsv : MonoBehaviour
     /// </summary>
     public string RowReadName(int row, string name)
     {
-        if (me.m_ArrayData.Length == 0 || row < 0 || row >= me.m_ArrayData.Length)
+        if (row < 0 || row >= me.m_ArrayData.Length)
             return "";
         int column = System.Array.IndexOf(me.m_ArrayData[0], name);
         if (column < 0 || column >= me.m_ArrayData[row].Length)
